@@ -698,9 +698,7 @@ namespace SE.FXM.BinaryGenerator
             foreach (var entry in configDoc.AccessControlList.ACLEntries)
             {
                 // 1 marks the address as a subnet (the mask applies) and 0 marks a single host.
-                var valueInitial = entry.AclEntrySettings.addressIsSubnet ? 1 : 0;
-                var value = (ushort)valueInitial;
-                writer.Write(value);
+                writer.Write((ushort)(entry.AclEntrySettings.addressIsSubnet ? 1 : 0));
                 writer.Write(FXMHelper.GetBytesFromIPAddress(entry.AclEntrySettings.ipAddress));
                 writer.Write(FXMHelper.GetBytesFromIPAddress(entry.AclEntrySettings.subnetMask));
                 FXMHelper.WriteReservedBytes(writer, 2);
