@@ -493,74 +493,74 @@ namespace SE.FXM.BinaryGenerator
 
             // CIP urgent(implicit class 1 IO data)
             ushort cipUrgent = 0x3763; 
-            cipUrgent = (ushort)configDoc.QOS.QOSSettings.CIPUrgent.DSCPPriority.value;
+            cipUrgent = configDoc.QOS.QOSSettings.CIPUrgent.DSCPPriority.value;
             cipUrgent <<= 4;
-            cipUrgent |= (ushort)configDoc.QOS.QOSSettings.CIPUrgent.Tag8021Q.value;
+            cipUrgent |= configDoc.QOS.QOSSettings.CIPUrgent.Tag8021Q.value;
             cipUrgent <<= 4;
-            cipUrgent |= (ushort)configDoc.QOS.QOSSettings.CIPUrgent.Queue.value;
+            cipUrgent |= configDoc.QOS.QOSSettings.CIPUrgent.Queue.value;
             writer.Write(cipUrgent);
 
             // CIP scheduled
             ushort cipScheduled = 0x2F52;
-            cipScheduled = (ushort)configDoc.QOS.QOSSettings.CIPScheduled.DSCPPriority.value;
+            cipScheduled = configDoc.QOS.QOSSettings.CIPScheduled.DSCPPriority.value;
             cipScheduled <<= 4;
-            cipScheduled |= (ushort)configDoc.QOS.QOSSettings.CIPScheduled.Tag8021Q.value;
+            cipScheduled |= configDoc.QOS.QOSSettings.CIPScheduled.Tag8021Q.value;
             cipScheduled <<= 4;
-            cipScheduled |= (ushort)configDoc.QOS.QOSSettings.CIPScheduled.Queue.value;
+            cipScheduled |= configDoc.QOS.QOSSettings.CIPScheduled.Queue.value;
             writer.Write(cipScheduled);
 
             // CIP high priority
             ushort cipHigh = 0x2B52;
-            cipHigh = (ushort)configDoc.QOS.QOSSettings.CIPHigh.DSCPPriority.value;
+            cipHigh = configDoc.QOS.QOSSettings.CIPHigh.DSCPPriority.value;
             cipHigh <<= 4;
-            cipHigh |= (ushort)configDoc.QOS.QOSSettings.CIPHigh.Tag8021Q.value;
+            cipHigh |= configDoc.QOS.QOSSettings.CIPHigh.Tag8021Q.value;
             cipHigh <<= 4;
-            cipHigh |= (ushort)configDoc.QOS.QOSSettings.CIPHigh.Queue.value;
+            cipHigh |= configDoc.QOS.QOSSettings.CIPHigh.Queue.value;
             writer.Write(cipHigh);
 
             // CIP low priority
             ushort cipLow = 0x1F31;
-            cipLow = (ushort)configDoc.QOS.QOSSettings.CIPLow.DSCPPriority.value;
+            cipLow = configDoc.QOS.QOSSettings.CIPLow.DSCPPriority.value;
             cipLow <<= 4;
-            cipLow |= (ushort)configDoc.QOS.QOSSettings.CIPLow.Tag8021Q.value;
+            cipLow |= configDoc.QOS.QOSSettings.CIPLow.Tag8021Q.value;
             cipLow <<= 4;
-            cipLow |= (ushort)configDoc.QOS.QOSSettings.CIPLow.Queue.value;
+            cipLow |= configDoc.QOS.QOSSettings.CIPLow.Queue.value;
             writer.Write(cipLow);
             
             // CIP explicit (class 3)
             ushort cipExplicit = 0x1B31;
-            cipExplicit = (ushort)configDoc.QOS.QOSSettings.CIPExplicit.DSCPPriority.value;
+            cipExplicit = configDoc.QOS.QOSSettings.CIPExplicit.DSCPPriority.value;
             cipExplicit <<= 4;
-            cipExplicit |= (ushort)configDoc.QOS.QOSSettings.CIPExplicit.Tag8021Q.value;
+            cipExplicit |= configDoc.QOS.QOSSettings.CIPExplicit.Tag8021Q.value;
             cipExplicit <<= 4;
-            cipExplicit |= (ushort)configDoc.QOS.QOSSettings.CIPExplicit.Queue.value; 
+            cipExplicit |= configDoc.QOS.QOSSettings.CIPExplicit.Queue.value; 
             writer.Write(cipExplicit);
 
             // PTP general
             ushort ptpGeneral = 0x2F52;
-            ptpGeneral = (ushort)configDoc.QOS.QOSSettings.PTPGeneral.DSCPPriority.value;
+            ptpGeneral = configDoc.QOS.QOSSettings.PTPGeneral.DSCPPriority.value;
             ptpGeneral <<= 4;
-            ptpGeneral |= (ushort)configDoc.QOS.QOSSettings.PTPGeneral.Tag8021Q.value;
+            ptpGeneral |= configDoc.QOS.QOSSettings.PTPGeneral.Tag8021Q.value;
             ptpGeneral <<= 4;
-            ptpGeneral |= (ushort)configDoc.QOS.QOSSettings.PTPGeneral.Queue.value;
+            ptpGeneral |= configDoc.QOS.QOSSettings.PTPGeneral.Queue.value;
             writer.Write(ptpGeneral);
             
             // PTP event
             ushort ptpEvent = 0x3B73;
-            ptpEvent = (ushort)configDoc.QOS.QOSSettings.PTPEvent.DSCPPriority.value;
+            ptpEvent = configDoc.QOS.QOSSettings.PTPEvent.DSCPPriority.value;
             ptpEvent <<= 4;
-            ptpEvent |= (ushort)configDoc.QOS.QOSSettings.PTPEvent.Tag8021Q.value;
+            ptpEvent |= configDoc.QOS.QOSSettings.PTPEvent.Tag8021Q.value;
             ptpEvent <<= 4;
-            ptpEvent |= (ushort)configDoc.QOS.QOSSettings.PTPEvent.Queue.value;
+            ptpEvent |= configDoc.QOS.QOSSettings.PTPEvent.Queue.value;
             writer.Write(ptpEvent);
 
             // Default outbound
             ushort defaultOut = 0;
-            defaultOut = (ushort)configDoc.QOS.QOSSettings.DefaultOutbound.DSCPPriority.value;
+            defaultOut = configDoc.QOS.QOSSettings.DefaultOutbound.DSCPPriority.value;
             defaultOut <<= 4;
-            defaultOut |= (ushort)configDoc.QOS.QOSSettings.DefaultOutbound.Tag8021Q.value;
+            defaultOut |= configDoc.QOS.QOSSettings.DefaultOutbound.Tag8021Q.value;
             defaultOut <<= 4;
-            defaultOut |= (ushort)configDoc.QOS.QOSSettings.DefaultOutbound.Queue.value;
+            defaultOut |= configDoc.QOS.QOSSettings.DefaultOutbound.Queue.value;
             writer.Write(defaultOut);
 
             // The QOS settings block carries its own version word, which is separate from the
