@@ -41,7 +41,7 @@ namespace SE.FXM.BinaryGenerator
                 var stream = new MemoryStream(bytes);
                 configDoc = serializer.Deserialize(stream) as Configuration;
 
-                // File size = 192 byte header + 28 bytes for each section + 2 Bytes end of section mark(0xFFFF)
+                // File size = 192 byte header + 28 bytes for each section + the section bodies
                 var sectionBinData = CreateSections();
                 stdBinData = new byte[sectionBinData.Length + sectionData.Count];
 
